@@ -71,6 +71,7 @@ namespace BrinoTra
         public void MuteSFX()
         {
             GameManager.instance.MuteSFX();
+            audio.mute = GameManager.instance.muteSFX;
         }
 
         public void MuteBGM()
