@@ -69,11 +69,13 @@ public static class Program
         Console.WriteLine("Scene " + SceneManager.GetActiveScene().name);
         foreach (GameObject go in Engine.Active)
         {
+            string indent = "  ";
+            for (Transform t = go.transform.parent; t; t = t.parent) indent += "  ";
             Vector3 p = go.transform.position;
             TMP_Text text = go.GetComponent<TMP_Text>();
             DOTweenAnimation tween = go.GetComponent<DOTweenAnimation>();
             ParticleSystem particle = go.GetComponent<ParticleSystem>();
-            Console.WriteLine("  " + go.name + " (" + Math.Floor(p.x) + ", " + Math.Floor(p.y) + ")" + (text ? " \"" + text.text + "\"" : "")
+            Console.WriteLine(indent + go.name + " (" + Math.Floor(p.x) + ", " + Math.Floor(p.y) + ")" + (text ? " \"" + text.text + "\"" : "")
                 + ((tween && tween.isPlaying) || (particle && particle.isPlaying) ? " playing" : ""));
         }
     }

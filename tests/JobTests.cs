@@ -188,10 +188,12 @@ public class JobTests : GameTest
     [Fact]
     public void Enemy_KillsOnTouch()
     {
-        Run("click HomeManager ChangeScene Level 2", "tap 7 1", "wait 2");
+        Run("click HomeManager ChangeScene Level 2", "tap 7 1", "wait 1.5");
         Assert.Equal(new Vector3Int(7, 1, 0), HeroCell());
         Assert.False(LevelManager.instance.isPlay);
-        Run("wait 1");
+
+        Run("tap 5 1", "wait 1.5");
+        Assert.Equal(new Vector3Int(7, 1, 0), HeroCell());
         Assert.NotNull(Find("LosePop"));
     }
 
