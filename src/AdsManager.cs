@@ -50,6 +50,7 @@ public class AdsManager : MonoBehaviour
         // The rewarded ad object is a shared instance, so these handlers must be added only once.
         rewardView.OnAdRewarded += HandleAdRewards;
         rewardView.OnAdClosed += HandleAdRewardClose;
+        rewardView.OnAdFailedToLoad += HandleAdRewardFailed;
         RequestInterstitial();
         RequestReward();
         RequestBanner();
@@ -111,6 +112,8 @@ public class AdsManager : MonoBehaviour
         interstitialView = new InterstitialAd(interstitialID);
         // An interstitial shows only once, so closing it requests a fresh one.
         interstitialView.OnAdClosed += HandleAdInterstitialClose;
+        // A failed load is requested again a little later, so a network error does not end ads.
+        interstitialView.OnAdFailedToLoad += HandleAdInterstitialFailed;
         AdRequest request = new AdRequest.Builder().Build();
         interstitialView.LoadAd(request);
 	}
@@ -161,6 +164,11 @@ public class AdsManager : MonoBehaviour
     {
         RequestInterstitial();
     }
+
+    public void HandleAdInterstitialFailed(object sender, System.EventArgs args)
+    {
+        Invoke("RequestInterstitial", 10f);
+    }
     #endregion
 
     #region - Reward -
@@ -180,6 +188,12 @@ public class AdsManager : MonoBehaviour
     {
         rewardInShow = false;
         RequestReward();
+    }
+
+    public void HandleAdRewardFailed(object sender, System.EventArgs args)
+    {
+        // Tried again later, so a load that failed while offline does not end rewarded ads.
+        Invoke("RequestReward", 10f);
     }
 
     public bool isRewardReady

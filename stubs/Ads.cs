@@ -61,10 +61,15 @@ namespace GoogleMobileAds.Api
         bool loaded;
 
         public event EventHandler OnAdClosed;
+        public event EventHandler OnAdFailedToLoad;
 
         public InterstitialAd(string adUnitId) { }
 
-        public void LoadAd(AdRequest request) { loaded = !AdRequest.noFill; }
+        public void LoadAd(AdRequest request)
+        {
+            loaded = !AdRequest.noFill;
+            if (!loaded) OnAdFailedToLoad?.Invoke(this, EventArgs.Empty);
+        }
 
         public bool IsLoaded() { return loaded; }
 
@@ -89,8 +94,13 @@ namespace GoogleMobileAds.Api
 
         public event EventHandler<Reward> OnAdRewarded;
         public event EventHandler OnAdClosed;
+        public event EventHandler OnAdFailedToLoad;
 
-        public void LoadAd(AdRequest request, string adUnitId) { loaded = !AdRequest.noFill; }
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            loaded = !AdRequest.noFill;
+            if (!loaded) OnAdFailedToLoad?.Invoke(this, EventArgs.Empty);
+        }
 
         public bool IsLoaded() { return loaded; }
 

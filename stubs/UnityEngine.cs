@@ -137,7 +137,7 @@ namespace UnityEngine
             foreach (Coroutine c in Engine.coroutines.Where(c => c.routine == routine)) c.done = true;
         }
 
-        public void Invoke(string methodName, float time) { Engine.invokes.Add((this, methodName, Time.time + time)); }
+        public void Invoke(string methodName, float time) { if (this) Engine.invokes.Add((this, methodName, Time.time + time)); }
 
         public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
     }

@@ -56,6 +56,14 @@ public class JobTests : GameTest
     [Fact]
     public void StageUnlock_OnlyWhenTheRewardIsEarned()
     {
+        // The first load fails, as when offline at startup; a later load is tried again.
+        GoogleMobileAds.Api.AdRequest.noFill = true;
+        NextStart();
+        GoogleMobileAds.Api.AdRequest.noFill = false;
+        Run("click Stage2 UnlockLevel");
+        Assert.Equal(0, Count("Google rewarded video shown"));
+        Run("wait 10");
+
         HomeLevelControl stage = Find("Stage2").GetComponent<HomeLevelControl>();
         Run("click Stage2 UnlockLevel");
         Assert.Equal(1, Count("Google rewarded video shown"));
@@ -167,6 +175,11 @@ public class JobTests : GameTest
 
         Run("tap 8 1", "wait 1", "tap 5 1", "wait 1");
         Assert.Equal(new Vector3Int(5, 1, 0), HeroCell());
+
+        // Two keys of one colour open two doors, and each door hides its own key item.
+        Run("click UIManager ChangeScene Level 3", "tap 6 1", "wait 1", "tap 7 1", "wait 1", "tap 8 1", "wait 1");
+        Assert.Equal(new Vector3Int(8, 1, 0), HeroCell());
+        Assert.DoesNotContain(Engine.Active, o => o.GetComponent<UIItem>() && o.GetComponent<UIItem>().type == KEY_TYPE.BLUE);
     }
 
     [Fact]

@@ -70,13 +70,13 @@ namespace BrinoTra
         }
 
         /// <summary>
-        /// Hides only the first item of the given type, which matches spending one key.
+        /// Hides only the first shown item of the given type, which matches spending one key.
         /// </summary>
         public void UseItem(KEY_TYPE t)
         {
             for (int i = 0; i < listCollection.Count; ++i)
             {
-                if (listCollection[i].type == t)
+                if (listCollection[i].type == t && listCollection[i].gameObject.activeInHierarchy)
                 {
                     listCollection[i].gameObject.SetActive(false);
                     break;
