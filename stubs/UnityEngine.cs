@@ -212,8 +212,6 @@ namespace UnityEngine
         public float r, g, b, a;
 
         public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
-
-        public static Color black { get { return new Color(0, 0, 0); } }
     }
 
     public static class Time

@@ -25,7 +25,7 @@ namespace BrinoTra
             {
                 image2.sprite = spr2;
                 image2.enabled = true;
-                if (clr2.HasValue) image2.color = clr2.HasValue ? clr2.Value : Color.black;
+                if (clr2.HasValue) image2.color = clr2.Value;
             }
             else
             {
