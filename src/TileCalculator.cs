@@ -20,7 +20,6 @@ public class TileCalculator : MonoBehaviour
     /// </summary>
     public static Vector3 SnapWorldPosition(Vector3 worldPos)
     {
-        worldPos = grid.GetCellCenterWorld(grid.WorldToCell(worldPos));
-        return worldPos;
+        return grid.GetCellCenterWorld(grid.WorldToCell(worldPos));
     }
 }
