@@ -1,4 +1,4 @@
-// The rules and branches that the jobs rest on: path search, doors and keys, ads, and the HUD.
+// The rules and branches that the features rest on: path search, doors and keys, ads, and the HUD.
 using BrinoTra;
 using UnityEngine;
 using Xunit;

@@ -1,11 +1,11 @@
-// One test for each job of the game, driven through the start's commands.
+// One test for each feature of the game, driven through the start's commands.
 using System.Linq;
 using BrinoTra;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class JobTests : GameTest
+public class FeatureTests : GameTest
 {
     [Fact]
     public void Start_LoadsHomeStartsAdsAndKeepsGameManager()
